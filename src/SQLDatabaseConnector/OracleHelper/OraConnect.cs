@@ -1,0 +1,23 @@
+using System;
+using System.Data.Odbc;
+
+namespace DalmeTro.ExternalConnector.SQLDatabase.OracleHelper
+{
+    class OraConnect
+    {
+        public void Connect(string ConnectionString)
+        {
+
+            try
+            {
+                System.Data.Odbc.OdbcConnection cn = new OdbcConnection();
+                cn.ConnectionString = ConnectionString;
+                cn.Open();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Data.Common;
+using System.Data.SqlClient;
+using DalmeTro.ExternalConnector.SQLDatabase.SqlHelpers;
+using MFiles.Extensibility;
+using MFiles.Extensibility.Authentication;
+using MFiles.Extensibility.ExternalRepositories;
+using MFiles.Extensibility.Framework.ExternalRepositories;
+using MFiles.Extensibility.Framework.Terminologies;
+using MFiles.Extensibility.Terminologies;
+using DalmeTro.ExternalConnector.SQLDatabase.OracleHelper;
+
+namespace DalmeTro.ExternalConnector.SQLDatabase
+{
+    internal class SQLRepositoryConnection : RepositoryConnection<RepositoryConnectorConfiguration<Configuration>>
+    {
+        private const string ConnectorIconId = "SQLDatabaseConnector";
+        private bool hasConfigurationErrors = false;
+        public SQLRepositoryConnection(RepositoryConnectionParameters<RepositoryConnectorConfiguration<Configuration>> parameters)
+            : base(parameters)
+        {
+
+        }
+
+
+        public override RepositoryIcon GetConnectionIcon()
+        {
+            var dummyIcon = Properties.Resources.DummyIcon;
+            return new RepositoryIcon(ConnectorIconId, dummyIcon);
+        }
+
+        public override ConnectionInfo GetConnectionInfo()
+        {
+            var result = new ConnectionInfo(SqlRepository.RootId, ConnectorIconId)
+            {
+                IndexingCapabilities =
+                {
+                    SupportsIndexingInfo = true
+                }
+            };
+            return result;
+        }
+
+        public override AuthenticationInfoCollection GetSupportedAuthentications(
+            AuthenticationReason reason)
+        {
+            var result = new AuthenticationInfoCollection
+            {
+                new AuthenticationInfo("MFiles.AuthenticationProviders.Basic", "BasicFakeConnectorAuthentication"),
+            };
+            return result;
+        }
+
+        public override ITerminology GetTerminology(AuthenticationData authenticationData)
+        {
+            return new TerminologyRaw(null);
+        }
+
+        public override IRepositorySession Open(RepositorySessionInformation sessionInformation)
+        {
+            var username = sessionInformation.AuthenticationData.Data["username"];
+            var password = sessionInformation.AuthenticationData.Data["password"];
+
+            var connection = Configuration;
+            string connectionString = "";
+            string DatabaseType = connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper();
+            switch (DatabaseType)
+            {
+                case "SQLSERVER":
+                    connectionString = connection.CustomConfiguration.DataBaseConnection.SqlserverAuthenticationType.ToUpper() == "SQLSERVER" ? ApplyCredentials(connection.CustomConfiguration.GetConnectionString(), username, password, false) : connection.CustomConfiguration.GetConnectionString();
+                    break;
+                case "ORACLE":
+                    connectionString = ApplyCredentials(connection.CustomConfiguration.GetConnectionString(), username, password, true);
+                    break;
+            }
+            try
+            {
+                if (connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "SQLSERVER")
+                {
+
+                    SqlConnect sqlConnect = new SqlConnect();
+                    sqlConnect.Connect(connectionString);
+                }
+                else if (connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "ORACLE")
+                {
+                    OraConnect sqlConnect = new OraConnect();
+                    sqlConnect.Connect(connectionString);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new Exception(ex.Message);
+            }
+            return new SQLRepositorySession(Configuration, sessionInformation, username, password);
+        }
+
+        private static string ApplyCredentials(string template, string userName, string password, bool useOdbcRules)
+        {
+            var builder = new DbConnectionStringBuilder(useOdbcRules) { ConnectionString = template };
+            var keys = new string[builder.Keys.Count];
+            builder.Keys.CopyTo(keys, 0);
+            foreach (var key in keys)
+            {
+                var value = builder[key] as string;
+                if (value != null && (value.Contains("{username}") || value.Contains("{password}")))
+                    builder[key] = value.Replace("{username}", userName).Replace("{password}", password);
+            }
+            return builder.ConnectionString;
+        }
+    }
+}
