@@ -10,7 +10,7 @@ if ! dpkg -s postgresql unixodbc odbc-postgresql >/dev/null 2>&1; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql unixodbc odbc-postgresql
 fi
 
-version=$(ls /etc/postgresql | sort -V | tail -n 1)
+version=$(ls /usr/lib/postgresql | sort -V | tail -n 1)
 pg_lsclusters -h | grep -q "^$version main" || pg_createcluster "$version" main
 pg_lsclusters -h | grep -q "^$version main .* online" || pg_ctlcluster "$version" main start
 
