@@ -48,20 +48,21 @@ namespace SQLDatabaseConnector.Tests
     /// </summary>
     public class DatabaseTests : IClassFixture<DatabaseFixture>
     {
+        /// <summary>
+        /// Both types take the same names: for Oracle they stay unquoted, and PostgreSQL, like Oracle, answers them in another case.
+        /// </summary>
         private static RepositoryConnectorConfiguration<Configuration> Configure(string databaseType)
         {
-            var oracle = databaseType == "Oracle";
-            Func<string, string> column = name => oracle ? name.ToLowerInvariant() : name;
             var configuration = new Configuration();
             configuration.DataBaseConnection.DatabaseType = databaseType;
             configuration.DataBaseConnection.OdbcDriver = "PostgreSQL Unicode";
             configuration.DataBaseConnection.SQLServer = "localhost";
             configuration.DataBaseConnection.Catalogue = DatabaseFixture.Database;
-            configuration.DataBaseConnection.TableName = column("Account");
-            configuration.FileDataTable = new FileDataTable { IdColumn = column("ID"), NameColumn = column("Name"), FileContentColumn = column("BinaryContent") };
-            configuration.HierarchyFolderMapping.Add(new Hierarchy { ColumnName = column("Region"), DefaultNull = "(No region)" });
-            configuration.HierarchyFolderMapping.Add(new Hierarchy { ColumnName = column("City") });
-            configuration.OtherColumns.Add(new PropertyMapping { ColumnName = column("Owner"), ExternalName = "Account owner" });
+            configuration.DataBaseConnection.TableName = "Account";
+            configuration.FileDataTable = new FileDataTable { IdColumn = "ID", NameColumn = "Name", FileContentColumn = "BinaryContent" };
+            configuration.HierarchyFolderMapping.Add(new Hierarchy { ColumnName = "Region", DefaultNull = "(No region)" });
+            configuration.HierarchyFolderMapping.Add(new Hierarchy { ColumnName = "City" });
+            configuration.OtherColumns.Add(new PropertyMapping { ColumnName = "Owner", ExternalName = "Account owner" });
             return new RepositoryConnectorConfiguration<Configuration>
             {
                 CustomConfiguration = configuration,
@@ -78,12 +79,26 @@ namespace SQLDatabaseConnector.Tests
             return connection.Open(information);
         }
 
+        private static readonly NpgsqlConnection Monitor = new NpgsqlConnection($"Host=localhost;Database={DatabaseFixture.Database};Username={DatabaseFixture.User};Password={DatabaseFixture.Password};Pooling=false");
+
+        private static long Backends()
+        {
+            if (Monitor.State != System.Data.ConnectionState.Open)
+                Monitor.Open();
+            Thread.Sleep(100);
+            using var command = new NpgsqlCommand("SELECT count(*) FROM pg_stat_activity WHERE usename = current_user AND pid <> pg_backend_pid()", Monitor);
+            return (long)command.ExecuteScalar();
+        }
+
         private static string[] Names(IEnumerable<string> names) => names.OrderBy(n => n, StringComparer.Ordinal).ToArray();
 
         [Theory, InlineData("SqlServer"), InlineData("Oracle")]
         public void OpenTriesTheDatabaseWithTheUsersPassword(string databaseType)
         {
             Assert.IsType<SQLRepositorySession>(Open(databaseType));
+            var before = Backends();
+            Open(databaseType);
+            Assert.True(SpinWait.SpinUntil(() => Backends() <= before, TimeSpan.FromSeconds(5)), "Open left its test connection open");
             var error = Assert.ThrowsAny<Exception>(() => Open(databaseType, "wrong"));
             Assert.Contains("password authentication failed", error.Message);
         }

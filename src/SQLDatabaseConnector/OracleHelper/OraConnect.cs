@@ -10,7 +10,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase.OracleHelper
 
             try
             {
-                System.Data.Odbc.OdbcConnection cn = new OdbcConnection();
+                using System.Data.Odbc.OdbcConnection cn = new OdbcConnection();
                 cn.ConnectionString = ConnectionString;
                 cn.Open();
             }

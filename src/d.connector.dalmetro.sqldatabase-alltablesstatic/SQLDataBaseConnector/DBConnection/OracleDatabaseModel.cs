@@ -288,7 +288,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                 }
                 foreach (PropertyMapping proMap in LstProp)
                 {
-                    if (proMap.ColumnName == fColName)
+                    if (string.Equals(proMap.ColumnName, fColName, StringComparison.OrdinalIgnoreCase))
                         extColName = proMap.ExternalName;
                 }
 
@@ -302,7 +302,6 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
 
         private void CreateObjectVersionData()
         {
-            Debugger.Launch();
             // Create an object version identity
             var identity = new ObjectVersionIdentity("Document", this.ObjectId, "1", 1);
             var date = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Utc);
