@@ -15,6 +15,7 @@ namespace SQLDatabaseConnector.Tests
     public class DatabaseFixture
     {
         public const string User = "connector", Password = "connector", Database = "connector_test";
+        public const string ConnectionString = $"Host=localhost;Database={Database};Username={User};Password={Password}";
 
         public static readonly Dictionary<int, byte[]> Files = new Dictionary<int, byte[]>
         {
@@ -23,7 +24,7 @@ namespace SQLDatabaseConnector.Tests
 
         public DatabaseFixture()
         {
-            using var connection = new NpgsqlConnection($"Host=localhost;Database={Database};Username={User};Password={Password}");
+            using var connection = new NpgsqlConnection(ConnectionString);
             connection.Open();
             foreach (var (table, id, name, content, region, city, owner) in new[]
             {
@@ -79,7 +80,7 @@ namespace SQLDatabaseConnector.Tests
             return connection.Open(information);
         }
 
-        private static readonly NpgsqlConnection Monitor = new NpgsqlConnection($"Host=localhost;Database={DatabaseFixture.Database};Username={DatabaseFixture.User};Password={DatabaseFixture.Password};Pooling=false");
+        private static readonly NpgsqlConnection Monitor = new NpgsqlConnection(DatabaseFixture.ConnectionString + ";Pooling=false");
 
         private static long Backends()
         {
