@@ -122,15 +122,15 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                             }
                             else
                             {
-                                var str = folderChainInfo.Id.Split("\\".ToCharArray());
-                                for (int i = 0; i < str.Length; i++)
+                                var folderNames = folderChainInfo.Id.Split("\\".ToCharArray());
+                                for (int i = 0; i < folderNames.Length; i++)
                                 {
-                                    var obj = str[i];
-                                    if (String.IsNullOrEmpty(obj))
-                                        obj = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
-                                    if (obj == RootId)
-                                        obj = this.RepositoryConfiguration.Declaration.DisplayName;
-                                    folderPath += obj + "\\";
+                                    var folderName = folderNames[i];
+                                    if (String.IsNullOrEmpty(folderName))
+                                        folderName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
+                                    if (folderName == RootId)
+                                        folderName = this.RepositoryConfiguration.Declaration.DisplayName;
+                                    folderPath += folderName + "\\";
                                 }
                                 folderPath = folderPath.Remove(folderPath.Length - 1);
                             }
@@ -177,15 +177,15 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                         }
                         else
                         {
-                            var str = folderChainInfo.Id.Split("\\".ToCharArray());
-                            for (int i = 0; i < str.Length; i++)
+                            var folderNames = folderChainInfo.Id.Split("\\".ToCharArray());
+                            for (int i = 0; i < folderNames.Length; i++)
                             {
-                                var obj = str[i];
-                                if (String.IsNullOrEmpty(obj))
-                                    obj = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
-                                if (obj == RootId)
-                                    obj = this.RepositoryConfiguration.Declaration.DisplayName;
-                                folderPath += obj + "\\";
+                                var folderName = folderNames[i];
+                                if (String.IsNullOrEmpty(folderName))
+                                    folderName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
+                                if (folderName == RootId)
+                                    folderName = this.RepositoryConfiguration.Declaration.DisplayName;
+                                folderPath += folderName + "\\";
                             }
                             folderPath = folderPath.Remove(folderPath.Length - 1);
                         }
@@ -284,25 +284,25 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
             if (null == folderId)
                 return GetFolderContents(new FolderIdentity(RootId), folderContentsRequest, objectVersionRequest, folderRequest);
             var folderContents = new FolderContents();
-            var str = folderId.Id.Split("\\".ToCharArray());
-            if (str.Length > this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping.Count)
+            var folderNames = folderId.Id.Split("\\".ToCharArray());
+            if (folderNames.Length > this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping.Count)
             {
                 string defaultNull = string.Empty;
                 var parameterValues = new List<string>();
                 var query = DataBaseType.ToUpper() == "SQLSERVER" ? String.Format("SELECT {0} FROM {1}{2}", string.Join(",", GetSelectColumns().Select(c => c.GetEncodedName())), this.Schema, TableName) :
                     String.Format("SELECT {0} FROM {1}", string.Join(",", GetSelectColumns().Select(c => c.GetEncodedName())), this.TableName);
 
-                for (var i = 1; i < str.Length; i++)
+                for (var i = 1; i < folderNames.Length; i++)
                 {
                     var sqlColumn = new SqlColumn(this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].ColumnName);
                     defaultNull = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
                     query += (i == 1 ? " WHERE " : " AND ");
-                    if (defaultNull == str[i].Replace("'", "''"))
+                    if (defaultNull == folderNames[i].Replace("'", "''"))
                         query += String.Format("{0} IS NULL", sqlColumn);
                     else
                     {
                         query += String.Format("{0} = {1}", sqlColumn, DataBaseType.ToUpper() == "SQLSERVER" ? "@p" + parameterValues.Count : "?");
-                        parameterValues.Add(str[i]);
+                        parameterValues.Add(folderNames[i]);
                     }
                 }
                 query = DataBaseType.ToUpper() == "SQLSERVER" ? query : query.Replace("[", "").Replace("]", "");
@@ -313,15 +313,14 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                 }
                 else
                 {
-                    var catlood = folderId.Id.Split("\\".ToCharArray());
-                    for (int i = 0; i < catlood.Length; i++)
+                    for (int i = 0; i < folderNames.Length; i++)
                     {
-                        var obj = catlood[i];
-                        if (String.IsNullOrEmpty(obj))
-                            obj = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
-                        if (obj == RootId)
-                            obj = this.RepositoryConfiguration.Declaration.DisplayName;
-                        folderPath += obj + "\\";
+                        var folderName = folderNames[i];
+                        if (String.IsNullOrEmpty(folderName))
+                            folderName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
+                        if (folderName == RootId)
+                            folderName = this.RepositoryConfiguration.Declaration.DisplayName;
+                        folderPath += folderName + "\\";
                     }
                     folderPath = folderPath.Remove(folderPath.Length - 1);
                 }
@@ -374,27 +373,27 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
             }
             else
             {
-                var sqlColumn = new SqlColumn(this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[str.Length - 1].ColumnName);
-                var defaultNcullName = string.Empty;
+                var sqlColumn = new SqlColumn(this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[folderNames.Length - 1].ColumnName);
+                var defaultNullName = string.Empty;
                 var parameterValues = new List<string>();
                 var query = DataBaseType.ToUpper() == "SQLSERVER" ? String.Format("SELECT DISTINCT({0}) FROM {1}{2}", sqlColumn, this.Schema, TableName) :
                    String.Format("SELECT DISTINCT({0}) FROM {1}", sqlColumn, this.TableName);
 
-                if (str.Length == 1)
-                    defaultNcullName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[0].DefaultNull;
+                if (folderNames.Length == 1)
+                    defaultNullName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[0].DefaultNull;
                 else
-                    defaultNcullName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[str.Length - 1].DefaultNull;
-                for (var i = 1; i < str.Length; i++)
+                    defaultNullName = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[folderNames.Length - 1].DefaultNull;
+                for (var i = 1; i < folderNames.Length; i++)
                 {
                     var column = new SqlColumn(this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].ColumnName);
                     var defaultNull = this.RepositoryConfiguration.CustomConfiguration.HierarchyFolderMapping[i - 1].DefaultNull;
                     query += (i == 1 ? " WHERE " : " AND ");
-                    if (defaultNull == str[i].Replace("'", "''"))
+                    if (defaultNull == folderNames[i].Replace("'", "''"))
                         query += String.Format("{0} IS NULL", column);
                     else
                     {
                         query += String.Format("{0} = {1}", column, DataBaseType.ToUpper() == "SQLSERVER" ? "@p" + parameterValues.Count : "?");
-                        parameterValues.Add(str[i]);
+                        parameterValues.Add(folderNames[i]);
                     }
                 }
                 query = DataBaseType.ToUpper() == "SQLSERVER" ? query : query.Replace("[", "").Replace("]", "");
@@ -413,7 +412,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                             {
                                 while (sqlreader.Read())
                                 {
-                                    folderContents.Folders.Add(SqlGrouping.CreateFromReader(sqlreader, folderId, defaultNcullName).FolderData);
+                                    folderContents.Folders.Add(SqlGrouping.CreateFromReader(sqlreader, folderId, defaultNullName).FolderData);
                                 }
                                 sqlreader.Close();
                             }
@@ -437,7 +436,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                             {
                                 while (sqlreader.Read())
                                 {
-                                    folderContents.Folders.Add(OraGrouping.CreateFromReader(sqlreader, folderId, defaultNcullName).FolderData);
+                                    folderContents.Folders.Add(OraGrouping.CreateFromReader(sqlreader, folderId, defaultNullName).FolderData);
                                 }
                                 sqlreader.Close();
                             }

@@ -61,30 +61,29 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
             var username = sessionInformation.AuthenticationData.Data["username"];
             var password = sessionInformation.AuthenticationData.Data["password"];
 
-            var connection = Configuration;
             string connectionString = "";
-            string DatabaseType = connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper();
+            string DatabaseType = Configuration.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper();
             switch (DatabaseType)
             {
                 case "SQLSERVER":
-                    connectionString = connection.CustomConfiguration.DataBaseConnection.SqlserverAuthenticationType.ToUpper() == "SQLSERVER" ? ApplyCredentials(connection.CustomConfiguration.GetConnectionString(), username, password, false) : connection.CustomConfiguration.GetConnectionString();
+                    connectionString = Configuration.CustomConfiguration.DataBaseConnection.SqlserverAuthenticationType.ToUpper() == "SQLSERVER" ? ApplyCredentials(Configuration.CustomConfiguration.GetConnectionString(), username, password, false) : Configuration.CustomConfiguration.GetConnectionString();
                     break;
                 case "ORACLE":
-                    connectionString = ApplyCredentials(connection.CustomConfiguration.GetConnectionString(), username, password, true);
+                    connectionString = ApplyCredentials(Configuration.CustomConfiguration.GetConnectionString(), username, password, true);
                     break;
             }
             try
             {
-                if (connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "SQLSERVER")
+                if (Configuration.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "SQLSERVER")
                 {
 
                     SqlConnect sqlConnect = new SqlConnect();
                     sqlConnect.Connect(connectionString);
                 }
-                else if (connection.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "ORACLE")
+                else if (Configuration.CustomConfiguration.DataBaseConnection.DatabaseType.ToUpper() == "ORACLE")
                 {
-                    OraConnect sqlConnect = new OraConnect();
-                    sqlConnect.Connect(connectionString);
+                    OraConnect oraConnect = new OraConnect();
+                    oraConnect.Connect(connectionString);
                 }
             }
             catch (Exception ex)
