@@ -42,12 +42,12 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
             this.UserName = UserName;
             this.Password = Password;
             this.Schema = !String.IsNullOrEmpty(repositoryConfiguration.CustomConfiguration.DataBaseConnection.schema) ? "[" + repositoryConfiguration.CustomConfiguration.DataBaseConnection.schema + "]." : "[dbo].";
-            this.TableName = (SqlTable)repositoryConfiguration.CustomConfiguration.DataBaseConnection.TableName;
+            this.TableName = repositoryConfiguration.CustomConfiguration.DataBaseConnection.TableName;
             this.DataBaseType = repositoryConfiguration.CustomConfiguration.DataBaseConnection.DatabaseType;
             this.ConnectionString = ApplyCredentials(repositoryConfiguration.CustomConfiguration.GetConnectionString(), this.UserName, this.Password, this.DataBaseType.ToUpper() == "ORACLE");
-            this.FileContentColumn = (SqlColumn)repositoryConfiguration.CustomConfiguration.FileDataTable.FileContentColumn;
-            this.IdColumn = (SqlColumn)repositoryConfiguration.CustomConfiguration.FileDataTable.IdColumn;
-            this.NameColumn = (SqlColumn)repositoryConfiguration.CustomConfiguration.FileDataTable.NameColumn;
+            this.FileContentColumn = repositoryConfiguration.CustomConfiguration.FileDataTable.FileContentColumn;
+            this.IdColumn = repositoryConfiguration.CustomConfiguration.FileDataTable.IdColumn;
+            this.NameColumn = repositoryConfiguration.CustomConfiguration.FileDataTable.NameColumn;
             this.OtherColumns = (repositoryConfiguration.CustomConfiguration.OtherColumns ?? new List<PropertyMapping>()).Select(c => new SqlColumn(c.ColumnName)).ToArray();
         }
         private static String ApplyCredentials(String template, String userName, String password, bool useOdbcRules)
@@ -114,7 +114,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                         if (sqlReader.HasRows)
                         {
                             sqlReader.Read();
-                            var folderChainInfo = new FolderIdentity(sqlReader.GetString((sqlReader.FieldCount) - 1));
+                            var folderChainInfo = new FolderIdentity(sqlReader.GetString(sqlReader.FieldCount - 1));
                             string folderPath = String.Empty;
                             if (folderChainInfo.Id == RootId)
                             {
@@ -169,7 +169,7 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
                     if (odbcReader.HasRows)
                     {
                         odbcReader.Read();
-                        var folderChainInfo = new FolderIdentity(odbcReader.GetString((odbcReader.FieldCount) - 1));
+                        var folderChainInfo = new FolderIdentity(odbcReader.GetString(odbcReader.FieldCount - 1));
                         string folderPath = String.Empty;
                         if (folderChainInfo.Id == RootId)
                         {

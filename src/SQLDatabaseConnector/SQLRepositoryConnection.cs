@@ -25,30 +25,27 @@ namespace DalmeTro.ExternalConnector.SQLDatabase
 
         public override RepositoryIcon GetConnectionIcon()
         {
-            var dummyIcon = Properties.Resources.DummyIcon;
-            return new RepositoryIcon(ConnectorIconId, dummyIcon);
+            return new RepositoryIcon(ConnectorIconId, Properties.Resources.DummyIcon);
         }
 
         public override ConnectionInfo GetConnectionInfo()
         {
-            var result = new ConnectionInfo(SqlRepository.RootId, ConnectorIconId)
+            return new ConnectionInfo(SqlRepository.RootId, ConnectorIconId)
             {
                 IndexingCapabilities =
                 {
                     SupportsIndexingInfo = true
                 }
             };
-            return result;
         }
 
         public override AuthenticationInfoCollection GetSupportedAuthentications(
             AuthenticationReason reason)
         {
-            var result = new AuthenticationInfoCollection
+            return new AuthenticationInfoCollection
             {
                 new AuthenticationInfo("MFiles.AuthenticationProviders.Basic", "BasicFakeConnectorAuthentication"),
             };
-            return result;
         }
 
         public override ITerminology GetTerminology(AuthenticationData authenticationData)
